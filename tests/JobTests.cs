@@ -81,8 +81,10 @@ public class JobTests
         Assert.Contains("sound: click", Output);
         Assert.EndsWith("MainMenu", Host.Run("ok"));
         Host.Run("tap");
+        Host.Run("wait 0.15");
+        Host.Run("tap");
         Assert.Equal("MainMenu", Host.scene);
-        Host.Run("wait 0.2");
+        Host.Run("wait 0.02");
         Host.Run("tap");
         Assert.Equal("GameScene", Host.scene);
     }
