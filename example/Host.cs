@@ -191,7 +191,6 @@ public static class Host
                 GameObject.Destroy(gameObject);
             }
         }
-        MonoBehaviour[] before = Behaviours();
         scene = name;
         ground = null;
         if (name == "MainMenu")
@@ -202,7 +201,7 @@ public static class Host
         {
             BuildGameScene();
         }
-        MonoBehaviour[] added = Array.FindAll(Behaviours(), b => Array.IndexOf(before, b) < 0);
+        MonoBehaviour[] added = Array.FindAll(Behaviours(), b => !b.gameObject.kept);
         Send("Awake", added);
         Send("Start", added);
     }
