@@ -62,6 +62,10 @@ public class AdManager : MonoBehaviour
             string adUnitId = "unexpected_platform";
         #endif
 
+        if (this.bannerView != null)
+        {
+            this.bannerView.Destroy();
+        }
         this.bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
 
         // Create an empty ad request.
@@ -86,6 +90,10 @@ public class AdManager : MonoBehaviour
             string adUnitId = "unexpected_platform";
 #endif
 
+        if (this.interstitial != null)
+        {
+            this.interstitial.Destroy();
+        }
         this.interstitial = new InterstitialAd(adUnitId);
 
         // Create an empty ad request.

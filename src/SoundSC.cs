@@ -58,10 +58,10 @@ public class SoundSC : MonoBehaviour
         rb = transform.GetComponent<Rigidbody2D>();
         timeSinceRestart = Time.time;
         timeSinceRestart = Time.time;
-        // A 300-second looping clip at 44100 Hz; the loop below waits until the microphone has
-        // written a sample before playback.
+        // A 300-second looping clip at 44100 Hz; the loop below waits, while the microphone
+        // records, until it has written a sample before playback.
         audioSource.clip = Microphone.Start(null, true, 300, 44100);
-        while (!(Microphone.GetPosition(null) > 0)) { }
+        while (!(Microphone.GetPosition(null) > 0) && Microphone.IsRecording(null)) { }
         audioSource.Play();
     }
 
@@ -90,7 +90,7 @@ public class SoundSC : MonoBehaviour
             frameCount = 0;
             spriteRenderer.sprite = ninjaAnimation[currentIndex];
             currentIndex++;
-            if (currentIndex == ninjaAnimation.Length - 1)
+            if (currentIndex == ninjaAnimation.Length)
             {
                 currentIndex = 0;
             }
@@ -110,7 +110,7 @@ public class SoundSC : MonoBehaviour
         {
             timeSinceRestart = Time.time;
             audioSource.clip = Microphone.Start(null, true, 300, 44100);
-            while (!(Microphone.GetPosition(null) > 0)) { }
+            while (!(Microphone.GetPosition(null) > 0) && Microphone.IsRecording(null)) { }
             audioSource.Play();
         }
 

@@ -336,6 +336,11 @@ namespace UnityEngine
         {
             return Math.Max(1, (int)((Time.time - startTime) * 44100));
         }
+
+        public static bool IsRecording(string deviceName)
+        {
+            return recording != null;
+        }
     }
 
     // Playing prints the clip's name, as nothing is heard here.

@@ -115,6 +115,7 @@ public class JobTests
         Assert.Same(AdManager.Instance, Assert.Single(UnityEngine.Object.FindObjectsOfType<AdManager>()));
         Assert.Contains("banner destroyed", Output);
         Assert.Contains("interstitial destroyed", Output);
+        Assert.Matches("(?s)banner destroyed.*banner shown", Output);
     }
 
     [Fact]
