@@ -31,7 +31,7 @@ public class SoundSC : MonoBehaviour
     public Text currentScoreText;
     public Text highScoreText;
 
-    float timeSinceRestart = -0.75f;
+    float lastRestartTime = -0.75f;
     bool checkOnce = true;
     Text ingameScoreText;
 
@@ -56,8 +56,7 @@ public class SoundSC : MonoBehaviour
         highScore = PlayerPrefs.GetInt("HighScore",0);
         spriteRenderer = transform.GetComponent<SpriteRenderer>();
         rb = transform.GetComponent<Rigidbody2D>();
-        timeSinceRestart = Time.time;
-        timeSinceRestart = Time.time;
+        lastRestartTime = Time.time;
         // A 300-second looping clip at 44100 Hz; the loop below waits, while the microphone
         // records, until it has written a sample before playback.
         audioSource.clip = Microphone.Start(null, true, 300, 44100);
@@ -106,9 +105,9 @@ public class SoundSC : MonoBehaviour
         Animate();
 
         // Recording restarts each time 300 seconds, the clip length, pass since the last start.
-        if(Time.time - timeSinceRestart > 300)
+        if(Time.time - lastRestartTime > 300)
         {
-            timeSinceRestart = Time.time;
+            lastRestartTime = Time.time;
             audioSource.clip = Microphone.Start(null, true, 300, 44100);
             while (!(Microphone.GetPosition(null) > 0) && Microphone.IsRecording(null)) { }
             audioSource.Play();
