@@ -72,13 +72,13 @@ public class SoundSC : MonoBehaviour
     float GetAveragedVolume()
     { 
         float[] data = new float[256];
-        float a = 0;
+        float sum = 0;
         audioSource.GetOutputData(data, 0);
         foreach (float s in data)
         {
-            a += Mathf.Abs(s);
+            sum += Mathf.Abs(s);
         }
-        return a / 256f;
+        return sum / data.Length;
     }
 
     void Animate()
